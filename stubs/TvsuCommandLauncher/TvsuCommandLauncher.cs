@@ -21,8 +21,9 @@ namespace Telrevex.Stubs
 				else if(option == "/execute")
 					command = arg;
 				else if(option == "/arguments")
-					// The tokens of ARGS are joined again, quoting those that hold a space.
-					arguments += (arguments == "" ? "" : " ")+(arg.Contains(" ") ? "\""+arg+"\"" : arg);
+					// The tokens of ARGS are joined again, each quoted, with the backslashes and quotes
+					// escaped that Mono's splitting of the command line would otherwise drop.
+					arguments += (arguments == "" ? "\"" : " \"")+arg.Replace("\\", "\\\\").Replace("\"", "\\\"")+"\"";
 				else if(option == "/directory")
 					directory = arg;
 			}

@@ -4,6 +4,7 @@
  * task's values, so a run shows what was saved.
  */
 using System;
+using System.Threading;
 using Microsoft.Win32;
 
 namespace Telrevex.Stubs
@@ -12,6 +13,9 @@ namespace Telrevex.Stubs
 	{
 		public static int Main()
 		{
+			// Mono's registry writes a changed key to disk about three seconds after the change,
+			// and SetValues starts this program right after its writes, so it waits for them.
+			Thread.Sleep(4000);
 			RegistryKey tasks = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Evritra\\Scheduler\\Tasks");
 			if(tasks == null)
 			{
