@@ -1,6 +1,6 @@
 /*
  * Keeps one named mutex in a static field: AmIFirst creates it and reports whether the name was
- * new, and ReleaseMutex acquires, releases and drops it.
+ * new, and ReleaseMutex acquires, releases and closes it.
  */
 namespace Telrevex
 {
@@ -55,6 +55,7 @@ namespace Telrevex
 				// WaitOne blocks while another holder owns it.
 				m.WaitOne();
 				m.ReleaseMutex();
+				m.Close();
 				m=null;
 			}
 		}

@@ -5,8 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Windows.Forms;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using Telrevex.Commonscheduler;
 using Telrevex.Util.Log;
@@ -43,10 +42,11 @@ namespace Telrevex.Tests
 			lines.Add(level+" "+message);
 		}
 
-		static void Save(string mode, string hour, string minute, string schedulerPath)
+		static void Save(string mode, string hour, string minute, string schedulerPath,
+			string day = "15", string weekday = "3", string postShow = "1")
 		{
-			new SchedulerParser(APP).SetValues(mode, "15", "3", hour, minute, "30", "1",
-				"pre.exe", "-p", "0", "post.exe", "-q", "1", "my task.exe", "/run", "1",
+			new SchedulerParser(APP).SetValues(mode, day, weekday, hour, minute, "30", "1",
+				"pre.exe", "-p", "0", "post.exe", "-q", postShow, "C:\\Tasks\\my task.exe", "/run", "1",
 				"3", "7", "0", "0", "1", "2", "0", "1", "0", "1", schedulerPath);
 		}
 
@@ -55,10 +55,10 @@ namespace Telrevex.Tests
 		[InlineData("8")]
 		public void SetValuesSavesTheScheduleAndStartsTheReload(string mode)
 		{
-			Save(mode, "23", "60", bin);
-			object[] expected = { "Hour", 23, "Minute", 60, "DayOfMonth", 15, "DayOfWeek", 3,
+			Save(mode, "23", "59", bin);
+			object[] expected = { "Hour", 23, "Minute", 59, "DayOfMonth", 15, "DayOfWeek", 3,
 				"WakeFromSuspendHibernate", 1, "Pre", "pre.exe", "PreParameters", "-p", "PreShow", 0,
-				"Post", "post.exe", "PostParameters", "-q", "PostShow", 1, "Task", "my task.exe",
+				"Post", "post.exe", "PostParameters", "-q", "PostShow", 1, "Task", "C:\\Tasks\\my task.exe",
 				"TaskParameters", "/run", "TaskShow", 1, "CPUPriority", 3, "Mode", int.Parse(mode),
 				"NumMinutes", 30, "MinDaysBetweenExecution", 7, "NextRunTimeHigh", 1, "NextRunTimeLow", 2,
 				"PreRunAsUser", 0, "RunAsUser", 1, "PostRunAsUser", 0 };
@@ -74,9 +74,13 @@ namespace Telrevex.Tests
 		[InlineData("0", "24", "0")]
 		[InlineData("3", "0", "0")]
 		[InlineData("0", "0", "")]
-		public void SetValuesRejectsAFieldOutOfRangeAndWritesNothing(string mode, string hour, string minute)
+		[InlineData("0", "0", "0", "31")]
+		[InlineData("0", "0", "0", "15", "9")]
+		[InlineData("0", "0", "0", "15", "3", "5")]
+		public void SetValuesRejectsAFieldOutOfRangeAndWritesNothing(string mode, string hour, string minute,
+			string day = "15", string weekday = "3", string postShow = "1")
 		{
-			Assert.Throws<FormatException>(() => Save(mode, hour, minute, bin));
+			Assert.Throws<FormatException>(() => Save(mode, hour, minute, bin, day, weekday, postShow));
 			Assert.StartsWith("Severe Scheduler Invalid Value!", lines[lines.Count-1]);
 			Assert.Null(Registry.LocalMachine.OpenSubKey(TASK_KEY));
 			Assert.False(File.Exists(regFile));
@@ -108,20 +112,22 @@ namespace Telrevex.Tests
 		}
 
 		[Fact]
-		public void IsWindows2KorPreviousShowsTheVersionAndTellsOldSystems()
+		public void RegistryWriteReportsARegFileItCannotWrite()
+		{
+			Registry.LocalMachine.CreateSubKey(PRODUCT_KEY).SetValue("InstallationDir", bin+"\\missing\\");
+			bool direct = SchedulerParser.IsAdministrator || SchedulerParser.IsWindowsVista;
+			Exception e = Record.Exception(() => new SchedulerParser(APP).RegistryWrite("Minute", 30));
+			Assert.Equal(direct ? null : "Error Writting to the Registry!", e?.Message);
+			Assert.Equal(direct ? 0 : 1, lines.Count);
+		}
+
+		[Fact]
+		public void IsWindows2KorPreviousTellsOldSystemsWithoutWaiting()
 		{
 			Version version = Environment.OSVersion.Version;
-			int shown = 0;
-			// The message box waits for a person, so a timer closes it as one would.
-			using(new System.Threading.Timer(state => {
-				foreach(Form box in new List<Form>(Application.OpenForms.Cast<Form>()))
-				{
-					shown++;
-					box.BeginInvoke((Action)box.Close);
-				}
-			}, null, 500, 500))
-				Assert.Equal(version.Major < 5 || (version.Major == 5 && version.Minor == 0), SchedulerParser.IsWindows2KorPrevious);
-			Assert.NotEqual(0, shown);
+			Task<bool> read = Task.Run(() => SchedulerParser.IsWindows2KorPrevious);
+			Assert.True(read.Wait(5000));
+			Assert.Equal(version.Major < 5 || (version.Major == 5 && version.Minor == 0), read.Result);
 		}
 	}
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Telrevex.Tests
@@ -23,11 +24,12 @@ namespace Telrevex.Tests
 		{
 			string name = "TvsuTest"+Guid.NewGuid();
 			Assert.True(Singleton.AmIFirst(name));
-			Assert.False(Singleton.AmIFirst(name));
-			Singleton.Dispose();
 			Singleton.ReleaseMutex();
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
+			using(new Mutex(false, name))
+			{
+				Assert.False(Singleton.AmIFirst(name));
+				Singleton.ReleaseMutex();
+			}
 			Assert.True(Singleton.AmIFirst(name));
 			Singleton.ReleaseMutex();
 		}

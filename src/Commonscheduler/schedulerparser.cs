@@ -14,7 +14,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Security.Principal;
 using System.Threading;
-using System.Windows.Forms;
 
 namespace Telrevex.Commonscheduler
 {
@@ -32,7 +31,7 @@ namespace Telrevex.Commonscheduler
 		///Minimal minute value
 		const int MIN_MINUTE_VALUE = 0;
 		///Maximal minute value
-		const int MAX_MINUTE_VALUE = 60;
+		const int MAX_MINUTE_VALUE = 59;
 		///Minimal day value
 		const int MIN_DAY_VALUE = 1;
 		///Maximal day value
@@ -224,9 +223,9 @@ namespace Telrevex.Commonscheduler
 		private void Validate()
 		{
 			// Checks run in a fixed order, and the first failure logs at Severe and throws
-			// FormatException, so one call reports only one bad field. Only the mode and seven
-			// range-checked fields are covered. Fields such as the day of the month and week reach
-			// int.Parse in SetValues unchecked, and bad text there also throws FormatException.
+			// FormatException, so one call reports only one bad field. Only the mode and ten
+			// range-checked fields are covered. Other numeric fields reach int.Parse in SetValues
+			// unchecked, and bad text there also throws FormatException.
 			if(! this.ValidateScheduleMode())
 			{
 				logger.Log(Level.Severe, "Scheduler Invalid Value! - scheduleMode");
@@ -285,6 +284,27 @@ namespace Telrevex.Commonscheduler
 				throw new FormatException("Scheduler Invalid Value! - "+scheduleHour 
 					+" is not in the range of " +MIN_HOUR_VALUE +" and "+MAX_HOUR_VALUE);
 			}
+
+			if(!ValidateRange(dayOfTheMonth,MIN_DAY_VALUE,MAX_DAY_VALUE))
+			{
+				logger.Log(Level.Severe, "Scheduler Invalid Value!");
+				throw new FormatException("Scheduler Invalid Value! - "+dayOfTheMonth 
+					+" is not in the range of " +MIN_DAY_VALUE +" and "+MAX_DAY_VALUE);
+			}
+
+			if(!ValidateRange(dayOfTheWeek,MIN_DAY_OF_WEEK_VALUE,MAX_DAY_OF_WEEK_VALUE))
+			{
+				logger.Log(Level.Severe, "Scheduler Invalid Value!");
+				throw new FormatException("Scheduler Invalid Value! - "+dayOfTheWeek 
+					+" is not in the range of " +MIN_DAY_OF_WEEK_VALUE +" and "+MAX_DAY_OF_WEEK_VALUE);
+			}
+
+			if(!ValidateRange(postShow,MIN_POST_SHOW_VALUE,MAX_POST_SHOW_VALUE))
+			{
+				logger.Log(Level.Severe, "Scheduler Invalid Value!");
+				throw new FormatException("Scheduler Invalid Value! - "+postShow 
+					+" is not in the range of " +MIN_POST_SHOW_VALUE +" and "+MAX_POST_SHOW_VALUE);
+			}
 		}
 		/// <summary>
 		/// Wrtite value to the registry
@@ -304,8 +324,8 @@ namespace Telrevex.Commonscheduler
 					try{
 					    // OpenOrCreate makes the .reg file if it is absent, and the first line is
 					    // read only to decide whether the regedit header still has to be written.
-					    // Any failure on this route is caught by the empty handler below, so it
-					    // neither logs nor throws.
+					    // Any failure on this route is rethrown by the handler below to the outer one,
+					    // which logs it and throws.
 					    FileStream fs = new FileStream(RegFile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 						StreamReader sr = new StreamReader(fs, System.Text.Encoding.Unicode);
 						String s = sr.ReadLine();
@@ -334,10 +354,10 @@ namespace Telrevex.Commonscheduler
 						// key.
 						StreamWriter sw1 = new StreamWriter(RegFile,true, System.Text.Encoding.Unicode);
 						sw1.WriteLine("[HKEY_LOCAL_MACHINE\\"+REGISTRY_SUBKEY+application+"]");
-						// Strings are written as quoted values, with no escaping.
+						// Strings are written as quoted values, with backslashes and quotes escaped.
 						if (Value.GetType() == "abc".GetType())
 						{
-							sw1.WriteLine("\""+KeyName+"\"=\""+Value+"\"");
+							sw1.WriteLine("\""+KeyName+"\"=\""+Value.ToString().Replace("\\","\\\\").Replace("\"","\\\"")+"\"");
 							sw1.Close();
 							fs.Close();
 						}
@@ -352,6 +372,7 @@ namespace Telrevex.Commonscheduler
 					}
 					catch(Exception)
 					{
+						throw;
 					}
 				}
 				else
@@ -362,11 +383,12 @@ namespace Telrevex.Commonscheduler
 					// stores a boxed int as REG_DWORD and a string as REG_SZ.
 					RegistryKey myRk2 = myRk.CreateSubKey(REGISTRY_SUBKEY+application);  
 					myRk2.SetValue(KeyName, Value);
+					myRk2.Close();
 				}
 			}
 			catch(Exception)
 			{		
-				// Failures from the direct route or from the role and OS checks are logged, then
+				// Failures from either route or from the role and OS checks are logged, then
 				// rethrown as a plain Exception that carries only a fixed message.
 				logger.Log(Level.Severe, "Error Writting to the Registry!");
 				throw new Exception("Error Writting to the Registry!");
@@ -455,7 +477,7 @@ namespace Telrevex.Commonscheduler
 			logger.Log(Level.Info, "Scheduler Parser - All validations have been processed!");			
 			logger.Log(Level.Info, "Scheduler Parser - Writting to the registry...");			
 			// Numeric settings are parsed to int so RegistryWrite stores them as DWORDs, while
-			// text settings stay strings. Unvalidated fields such as DayOfMonth throw
+			// text settings stay strings. Unvalidated fields such as NextRunTimeHigh throw
 			// FormatException here if they are not numeric, after the earlier values in this list
 			// are already written.
 			this.RegistryWrite("Hour",int.Parse(scheduleHour));
@@ -576,10 +598,6 @@ namespace Telrevex.Commonscheduler
 				try
 				{
 					versionInfo = Environment.OSVersion.Version;
-					// Shows the version string in a message box on every read, and the read waits
-					// until the box is closed.
-					MessageBox.Show(versionInfo.ToString());
-				
 					// True for a major version below 5 or for exactly 5.0: 4.0 and 5.0 give true,
 					// while 5.1 and 5.2 give false.
 					return((versionInfo.Major<5)||((versionInfo.Major==5)&&(versionInfo.Minor == 0)));	
@@ -641,7 +659,9 @@ namespace Telrevex.Commonscheduler
 				RegistryKey productKey = Registry.LocalMachine.OpenSubKey(TVSU_PRODUCT_KEY);
 				// Gives "" when the product key is absent and null when the key has no string
 				// InstallationDir value; string concatenation treats both the same.
-				return productKey != null ? productKey.GetValue(TVSU_DIR_KEY) as string : "";
+				string dir = productKey != null ? productKey.GetValue(TVSU_DIR_KEY) as string : "";
+				if(productKey != null) productKey.Close();
+				return dir;
 			}
 		}
 

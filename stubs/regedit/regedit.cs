@@ -1,8 +1,8 @@
 /*
  * Stand-in for Windows' registry editor as the command launcher finds it in %windir%: with
  * /s FILE it imports a .reg file (UTF-16, "Windows Registry Editor Version 5.00" header,
- * [HKEY_LOCAL_MACHINE\...] key lines, "name"="text" and "name"=dword:hex values) into the
- * machine registry.
+ * [HKEY_LOCAL_MACHINE\...] key lines, "name"="text" values, in which \\ and \" stand for \ and ",
+ * and "name"=dword:hex values) into the machine registry.
  */
 using System;
 using System.IO;
@@ -50,7 +50,19 @@ namespace Telrevex.Stubs
 					if(data.StartsWith("dword:"))
 						key.SetValue(name, Convert.ToInt32(data.Substring(6), 16));
 					else
-						key.SetValue(name, data.Substring(1, data.Length-2));
+					{
+						string text = "";
+						for(int i = 1; i < data.Length-1; i++)
+						{
+							if(data[i] == '\\' && (data[++i] != '\\' && data[i] != '"' || i == data.Length-1))
+							{
+								Console.Error.WriteLine("Bad escape in "+line);
+								return 1;
+							}
+							text += data[i];
+						}
+						key.SetValue(name, text);
+					}
 				}
 			}
 			return 0;
