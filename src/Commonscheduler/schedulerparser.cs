@@ -128,7 +128,7 @@ namespace Telrevex.Commonscheduler
 		private string task="";
 		private string taskParameter="";
 		private string taskShow="";
-		private string cPUPriority="";
+		private string cpuPriority="";
 		/// <summary>
 		/// Folder of the reload program; null or empty makes SetValues use the default Common Files
 		/// folder.
@@ -176,12 +176,12 @@ namespace Telrevex.Commonscheduler
 		/// <returns></returns>
 		private bool ValidateScheduleMode()
 		{
-			int OnceMode=0;
+			int mode=0;
 			try
 			{
 				// Text that int.Parse rejects, such as null, empty or out-of-range numbers, makes
 				// the mode invalid instead of throwing.
-				OnceMode = int.Parse(scheduleMode);
+				mode = int.Parse(scheduleMode);
 			}
 			catch
 			{
@@ -190,7 +190,7 @@ namespace Telrevex.Commonscheduler
 			// Zero is tested first because 1024 % 0 would throw DivideByZeroException. Otherwise
 			// only divisors of 1024 pass: 4 and 8 leave 0, 3 leaves 1 and 2048 leaves 1024, so the
 			// accepted positive values are the powers of two from 1 to 1024.
-			if((OnceMode == 0)||(1024 % OnceMode == 0)) return true;
+			if((mode == 0)||(1024 % mode == 0)) return true;
 			else return false;
 		}
 		/// <summary>
@@ -239,10 +239,10 @@ namespace Telrevex.Commonscheduler
 					+" is not in the range of " +MIN_MINUTE_VALUE +" and "+MAX_MINUTE_VALUE);
 			}
 
-			if(!ValidateRange(cPUPriority,MIN_CPU_PRIORITY_VALUE,MAX_CPU_PRIORITY_VALUE))
+			if(!ValidateRange(cpuPriority,MIN_CPU_PRIORITY_VALUE,MAX_CPU_PRIORITY_VALUE))
 			{
 				logger.Log(Level.Severe, "Scheduler Invalid Value! - cPUPriority");
-				throw new FormatException("Scheduler Invalid Value! - "+cPUPriority 
+				throw new FormatException("Scheduler Invalid Value! - "+cpuPriority 
 					+" is not in the range of " +MIN_CPU_PRIORITY_VALUE +" and "
 					+MAX_CPU_PRIORITY_VALUE);
 			}
@@ -381,9 +381,9 @@ namespace Telrevex.Commonscheduler
 					RegistryKey myRk = Registry.LocalMachine;
 					// CreateSubKey opens the key if it exists and creates it otherwise; SetValue
 					// stores a boxed int as REG_DWORD and a string as REG_SZ.
-					RegistryKey myRk2 = myRk.CreateSubKey(REGISTRY_SUBKEY+application);  
-					myRk2.SetValue(KeyName, Value);
-					myRk2.Close();
+					RegistryKey taskKey = myRk.CreateSubKey(REGISTRY_SUBKEY+application);  
+					taskKey.SetValue(KeyName, Value);
+					taskKey.Close();
 				}
 			}
 			catch(Exception)
@@ -457,7 +457,7 @@ namespace Telrevex.Commonscheduler
 			task = v_Task;
 			taskParameter = v_TaskParameter;
 			taskShow = v_TaskShow;
-			cPUPriority = v_CPUPriority;
+			cpuPriority = v_CPUPriority;
 			minDaysBetweenExecution = v_minDaysBetweenExecution;
 			lastRunTimeHigh = v_lastRunTimeHigh;
 			lastRunTimeLow = v_lastRunTimeLow;
@@ -494,7 +494,7 @@ namespace Telrevex.Commonscheduler
 			this.RegistryWrite("Task",task);
 			this.RegistryWrite("TaskParameters",taskParameter);
 			this.RegistryWrite("TaskShow",int.Parse(taskShow));
-			this.RegistryWrite("CPUPriority",int.Parse(cPUPriority));
+			this.RegistryWrite("CPUPriority",int.Parse(cpuPriority));
 			this.RegistryWrite("Mode",int.Parse(scheduleMode));
 			this.RegistryWrite("NumMinutes",int.Parse(numMinutes));
 			this.RegistryWrite("MinDaysBetweenExecution",int.Parse(minDaysBetweenExecution));
@@ -681,9 +681,9 @@ namespace Telrevex.Commonscheduler
 					// for the current user, which the cast needs. Any failure, including a failed
 					// cast, leaves the result false.
 					AppDomain.CurrentDomain.SetPrincipalPolicy(System.Security.Principal.PrincipalPolicy.WindowsPrincipal);
-					WindowsPrincipal pricipal = (WindowsPrincipal)Thread.CurrentPrincipal;
-					WindowsIdentity identity = (WindowsIdentity) pricipal.Identity;
-					result = pricipal.IsInRole(WindowsBuiltInRole.Administrator);
+					WindowsPrincipal principal = (WindowsPrincipal)Thread.CurrentPrincipal;
+					WindowsIdentity identity = (WindowsIdentity) principal.Identity;
+					result = principal.IsInRole(WindowsBuiltInRole.Administrator);
 				}
 				catch(Exception)
 				{	
