@@ -15,9 +15,9 @@ if [ "$(id -u)" = 0 ]; then
 fi
 export MONO_IOMAP=all
 xvfb-run -a -s "-ac" env MONO_REGISTRY_PATH="$tmp/registry" \
-	mono "$tmp/runner/xunit.console.exe" bin/Tvsu.Tests.dll -noshadow | tee "$tmp/direct.log"
+	mono "$tmp/runner/xunit.console.exe" bin/Tvsu.Tests.dll -noshadow -noappdomain | tee "$tmp/direct.log"
 xvfb-run -a -s "-ac" $user env HOME="$tmp" MONO_REGISTRY_PATH="$tmp/bin/registry" \
-	setarch x86_64 --uname-2.6 mono "$tmp/runner/xunit.console.exe" "$tmp/bin/Tvsu.Tests.dll" -noshadow | tee "$tmp/file.log"
+	setarch x86_64 --uname-2.6 mono "$tmp/runner/xunit.console.exe" "$tmp/bin/Tvsu.Tests.dll" -noshadow -noappdomain | tee "$tmp/file.log"
 awk '/Total:/ { runs++; for(i = 1; i < NF; i++) {
 		if($i == "Total:") total += $(i+1); if($i == "Skipped:") total -= $(i+1)
 		if($i == "Failed:" || $i == "Errors:") failed += $(i+1); if($i == "Failed:") total -= $(i+1) } }
