@@ -43,7 +43,7 @@ namespace Telrevex
 			}
 			catch(Exception ex)
 			{
-				Console.WriteLine(ex.Message.ToString());
+				Console.WriteLine(ex.Message);
 			}
 		}
   

@@ -355,7 +355,7 @@ namespace Telrevex.Commonscheduler
 						StreamWriter sw1 = new StreamWriter(RegFile,true, System.Text.Encoding.Unicode);
 						sw1.WriteLine("[HKEY_LOCAL_MACHINE\\"+REGISTRY_SUBKEY+application+"]");
 						// Strings are written as quoted values, with backslashes and quotes escaped.
-						if (Value.GetType() == "abc".GetType())
+						if (Value.GetType() == typeof(string))
 						{
 							sw1.WriteLine("\""+KeyName+"\"=\""+Value.ToString().Replace("\\","\\\\").Replace("\"","\\\"")+"\"");
 							sw1.Close();
@@ -378,10 +378,9 @@ namespace Telrevex.Commonscheduler
 				else
 				{
 					// running with Admin proveleges on WinXP or Vista
-					RegistryKey myRk = Registry.LocalMachine;
 					// CreateSubKey opens the key if it exists and creates it otherwise; SetValue
 					// stores a boxed int as REG_DWORD and a string as REG_SZ.
-					RegistryKey taskKey = myRk.CreateSubKey(REGISTRY_SUBKEY+application);  
+					RegistryKey taskKey = Registry.LocalMachine.CreateSubKey(REGISTRY_SUBKEY+application);  
 					taskKey.SetValue(KeyName, Value);
 					taskKey.Close();
 				}
@@ -680,9 +679,8 @@ namespace Telrevex.Commonscheduler
 					// The WindowsPrincipal policy makes Thread.CurrentPrincipal a WindowsPrincipal
 					// for the current user, which the cast needs. Any failure, including a failed
 					// cast, leaves the result false.
-					AppDomain.CurrentDomain.SetPrincipalPolicy(System.Security.Principal.PrincipalPolicy.WindowsPrincipal);
+					AppDomain.CurrentDomain.SetPrincipalPolicy(PrincipalPolicy.WindowsPrincipal);
 					WindowsPrincipal principal = (WindowsPrincipal)Thread.CurrentPrincipal;
-					WindowsIdentity identity = (WindowsIdentity) principal.Identity;
 					result = principal.IsInRole(WindowsBuiltInRole.Administrator);
 				}
 				catch(Exception)
